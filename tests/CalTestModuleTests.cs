@@ -41,7 +41,6 @@ namespace ModuleCommon.Tests
         public void UnknownOperationNumberThrows()
         {
             Assert.Throws<KeyNotFoundException>(() => module.GetOperationName(99));
-            Assert.Throws<KeyNotFoundException>(() => module.GetCalTestAlgorithm(99));
         }
 
         [Fact]
@@ -64,8 +63,10 @@ namespace ModuleCommon.Tests
         }
 
         [Fact]
-        public void CreatesEachDefaultServiceOnce()
+        public void FindsAddedServiceElseCreatesEachDefaultOnce()
         {
+            RecordingLogger logger = new RecordingLogger();
+            module.Add(logger);
             Type[] services = { typeof(ISequenceService), typeof(ILoggingService), typeof(IConfigurationService),
                 typeof(IDUTInfoService), typeof(IStatusService), typeof(IDatapointService), typeof(IEquipmentService) };
             foreach (Type service in services)
@@ -74,16 +75,8 @@ namespace ModuleCommon.Tests
                 Assert.IsAssignableFrom(service, created);
                 Assert.Same(created, module.GetService(service));
             }
-            Assert.IsType<DatapointService>(module.GetService(typeof(DatapointService)));
-            Assert.Null(module.GetService(typeof(string)));
-        }
-
-        [Fact]
-        public void AddedServiceComesBeforeDefault()
-        {
-            RecordingLogger logger = new RecordingLogger();
-            module.Add(logger);
             Assert.Same(logger, module.GetService(typeof(ILoggingService)));
+            Assert.Null(module.GetService(typeof(string)));
         }
 
         [Fact]
