@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Reflection;
 
 namespace Agilent.CalTest.ModuleCommon
 {
@@ -59,10 +58,9 @@ namespace Agilent.CalTest.ModuleCommon
         protected virtual Dictionary<int, CalTestAlgorithmAttribute> GetAllPossibleAlgorithms()
         {
             Dictionary<int, CalTestAlgorithmAttribute> retList = new Dictionary<int, CalTestAlgorithmAttribute>();
-            Assembly tempAssembly = this.GetType().Assembly;
             // Only the assembly of the concrete module subclass is scanned, not this framework's
             // assembly.
-            foreach (Type currType in tempAssembly.GetTypes())
+            foreach (Type currType in this.GetType().Assembly.GetTypes())
             {
                 //Get any custom attributes for this subtype
                 Object[] attributes = currType.GetCustomAttributes(typeof(CalTestAlgorithmAttribute), true);
@@ -318,7 +316,7 @@ namespace Agilent.CalTest.ModuleCommon
                             // Services are subscribed through the subclass's abstract events, so
                             // service hooks run only if the subclass raises them.
                             OperationComplete += ((CalTestService)component).OperationComplete;
-                            OperationStarted += new OperationStateDelegate(((CalTestService)component).OperationStarted);
+                            OperationStarted += ((CalTestService)component).OperationStarted;
                         }
                         // Clears the cached component list so the next read rebuilds it from the
                         // sites.
