@@ -132,7 +132,7 @@ namespace Agilent.CalTest.ModuleCommon
 
 
             // Two spaces separate the status name from the numeric columns.
-            retVal += String.Format("  {0}", status.ToString());
+            retVal += String.Format("  {0}", status);
 
             return retVal;
         }
@@ -145,7 +145,7 @@ namespace Agilent.CalTest.ModuleCommon
             {
                 foreach (string s in mConditionStatus[operationNumber].Values)
                 {
-                    retValue.Add(string.Format("{0}", s));
+                    retValue.Add(s);
                 }
             }
             return retValue;
@@ -155,7 +155,7 @@ namespace Agilent.CalTest.ModuleCommon
         {
             // An operation that has never been updated reports NOTRUN.
             if (mCalTestStatus.ContainsKey(operationNumber))
-                return (mCalTestStatus[operationNumber]);
+                return mCalTestStatus[operationNumber];
             return CalTestStatusEnum.NOTRUN;
         }
         #endregion
