@@ -12,7 +12,7 @@ namespace Agilent.CalTest.ModuleCommon
     {
         private bool mAbortRequested = false;
 
-        #region ISequence Members
+        #region ISequenceService Members
 
         /// <summary>
         /// Only stores the value; nothing in this class reads it, so callers must poll it
